@@ -1,0 +1,24 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+[AddComponentMenu("Colorful/Photo Filter")]
+public class CC_PhotoFilter : CC_Base
+{
+	public Color color = new Color(1.0f, 0.5f, 0.2f, 1.0f);
+
+	[Range(0.0f,1.0f)] public float density = 0.35f;
+
+	protected virtual void OnRenderImage (RenderTexture source, RenderTexture destination)
+	{ 
+		// Zero density tints nothing, so the frame is copied without running the shader.
+		if (density == 0.0f)
+		{
+			Graphics.Blit(source, destination);
+			return;
+		}
+
+		material.SetColor("_RGB", color);
+		material.SetFloat("_Density", density);
+		Graphics.Blit(source, destination, material);
+	}
+}
