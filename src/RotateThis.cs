@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Spins the object every frame by the given angles.
+/// Spins the object by the given angles per second.
 /// </summary>
 public class RotateThis : MonoBehaviour
 {
@@ -16,8 +16,7 @@ public class RotateThis : MonoBehaviour
     void Start()
     {
         trans = this.transform;
-        // Read only once in Start, so changing the speeds later has no effect. The rotation is
-        // applied per frame, not per second, so the speed depends on the frame rate.
+        // Read only once in Start, so changing the speeds later has no effect.
         rotationVector = new Vector3(rotationSpeedX, rotationSpeedY, rotationSpeedZ);
     }
 
@@ -26,11 +25,11 @@ public class RotateThis : MonoBehaviour
     {
         if (local)
         {
-            trans.Rotate(rotationVector, Space.Self);
+            trans.Rotate(rotationVector * Time.deltaTime, Space.Self);
         }
         else
         {
-            trans.Rotate(rotationVector, Space.World);
+            trans.Rotate(rotationVector * Time.deltaTime, Space.World);
         }
     }
 }

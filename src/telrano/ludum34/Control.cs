@@ -404,10 +404,9 @@ namespace telrano.ludum34
 			// Update character distance.
 			if (Reference.headPlayerMinion != minion)
 			{
-				// The new angle trails an existing minion by spawnDistance, e.g. 3 + 3 = 6 with
-				// the default spacing. With more than two entries the second-to-last entry is
-				// used, otherwise the last.
-				Minion lastMinion = controllers.Count > 2 ? controllers[controllers.Count-2] : controllers[controllers.Count-1];
+				// The new angle trails the minion registered before it by spawnDistance, e.g.
+				// 3 + 3 = 6 with the default spacing. The new minion is already the last entry.
+				Minion lastMinion = controllers[controllers.Count-2];
 
 				float angleToHead = lastMinion.AngleFromHead + spawnDistance;
 				

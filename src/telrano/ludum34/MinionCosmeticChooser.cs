@@ -162,6 +162,14 @@ namespace telrano.ludum34
         }
 
         /// <summary>
+        /// Runs after Control's Awake, which empties the list of torches it keeps pointing up.
+        /// </summary>
+        private void Start()
+        {
+            Reference.control.torchesPointUp.Add(torch.transform);
+        }
+
+        /// <summary>
         /// Turns every part off first and then on again, so calling this a second time on the same
         /// minion leaves no part from the earlier look showing.
         /// </summary>

@@ -2,6 +2,7 @@ using DarkTonic.MasterAudio;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using DG.Tweening;
 
 namespace telrano.ludum34
 {
@@ -26,9 +27,19 @@ namespace telrano.ludum34
             StartCoroutine(PlacePeasants());
         }
 
+        /// <summary>
+        /// Each member of the crowd stops running and moves to its final position, taking its
+        /// facing, as Ending does with the minions that reach it.
+        /// </summary>
         private IEnumerator PlacePeasants ()
         {
-
+            for (int i = 0; i < Reference.control.controllers.Count; i++)
+            {
+                Minion minion = Reference.control.controllers[i];
+                minion.enabled = false;
+                minion.transform.DOMove(finalPositions[i].position, 2f);
+                minion.transform.DORotate(finalPositions[i].rotation.eulerAngles, 0.4f);
+            }
             yield return null;
 
         }

@@ -225,7 +225,7 @@ namespace telrano.ludum34
 
 
                         List<MinionAction> tempActionList = new List<MinionAction>();
-                        for (int i = 1; i < Reference.control.controllers.Count - 1; i++)
+                        for (int i = 1; i < Reference.control.controllers.Count; i++)
                         {
                             Minion mini = Reference.control.controllers[i];
 
@@ -238,9 +238,9 @@ namespace telrano.ludum34
                         
 
                             tempActionList.Clear();
-                            // The loop bound is read again after each Dequeue, so it stops before
-                            // count minus difference items have been taken.
-                            for (int j = 0; j < mini.myActions.Count - difference; j++)
+                            // The oldest count minus difference actions are kept.
+                            int keep = mini.myActions.Count - difference;
+                            for (int j = 0; j < keep; j++)
                             {
                                MinionAction act =  mini.myActions.Dequeue();
                                 tempActionList.Add(act);
@@ -248,8 +248,8 @@ namespace telrano.ludum34
 
                             mini.myActions.Clear();
 
-                            // The kept actions are put back in reverse order.
-                            for (int j = tempActionList.Count -1 ; j >= 0; j--)
+                            // The kept actions are put back in their order.
+                            for (int j = 0; j < tempActionList.Count; j++)
                             {
                               MinionAction  act = tempActionList[j];
                                 mini.myActions.Enqueue(act);
