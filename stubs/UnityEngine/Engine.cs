@@ -199,9 +199,14 @@ namespace UnityEngine
                 Awake(child.gameObject);
         }
 
+        internal static IEnumerable<Component> ActiveComponents()
+        {
+            return objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components).ToList();
+        }
+
         internal static IEnumerable<Collider> Colliders()
         {
-            return objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+            return ActiveComponents().OfType<Collider>().Where(c => c.enabled).ToList();
         }
 
         private static List<MonoBehaviour> Behaviours()

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -29,6 +30,12 @@ namespace UnityEngine
         public override bool Equals(object other) { return ReferenceEquals(this, other); }
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name; }
+
+        /// <summary>The components of type T on active objects of the scene.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.ActiveComponents().OfType<T>().ToArray();
+        }
 
         /// <summary>
         /// A Material is copied; a GameObject (or a component's object) is cloned with its whole
