@@ -171,14 +171,17 @@ public class JobTests
         NoTraps();
         Engine.Run(0.5f);
         Minion follower = Crowd[2];
+        int calls = Playing("peasantLostSFX");
         follower.transform.position = Level.OnTrack(AngleOf(Leader) - 30f);
         Engine.Step();
         Assert.Equal(Minion.PeasantStates.Lost, follower.PeasantState);
         Assert.Equal(2, Crowd.Count);
         Assert.True(follower.gameObject.activeSelf);
+        Assert.Equal(calls + 1, Playing("peasantLostSFX"));
         follower.transform.position = Level.OnTrack(AngleOf(Leader) + 4f);
         Assert.True(RunUntil(() => Crowd.Count == 3, 1f));
         Assert.Equal(Minion.PeasantStates.Active, follower.PeasantState);
+        Assert.Equal(calls, Playing("peasantLostSFX"));
     }
 
     [Fact]

@@ -680,6 +680,8 @@ namespace telrano.ludum34
 			// action queue.
 			Reference.control.RemoveCharacter(this, true);
 			PeasantState = PeasantStates.Lost;
+			// Plays until the minion is picked up again, when the Active state stops it.
+			lostSound = Reference.audioNames.PlaySound3DFollowTransform(Reference.audioNames.peasantLostSFX, transform);
 		}
 
 
