@@ -9,9 +9,9 @@ namespace DG.Tweening
 {
     public enum Ease { Linear, InCubic, OutCubic }
 
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, LocalAxisAdd }
 
-    public enum AxisConstraint { None = 0, X = 2, Y = 4, Z = 8, W = 16 }
+    public enum AxisConstraint { None, Y }
 
     public class Tween
     {

@@ -7,14 +7,12 @@ namespace DarkTonic.MasterAudio
 {
     public class PlayingSound
     {
-        internal PlayingSound(string name, Transform follow)
+        internal PlayingSound(string name)
         {
             this.name = name;
-            this.follow = follow;
         }
 
         public string name { get; private set; }
-        public Transform follow { get; private set; }
 
         /// <summary>Ends this one sound.</summary>
         public void Stop()
@@ -37,13 +35,13 @@ namespace DarkTonic.MasterAudio
 
         public static bool PlaySoundAndForget(string sType)
         {
-            Playing.Add(new PlayingSound(sType, null));
+            Playing.Add(new PlayingSound(sType));
             return true;
         }
 
         public static PlaySoundResult PlaySound3DFollowTransform(string sType, Transform sourceTrans)
         {
-            PlayingSound sound = new PlayingSound(sType, sourceTrans);
+            PlayingSound sound = new PlayingSound(sType);
             Playing.Add(sound);
             return new PlaySoundResult { ActingVariation = sound };
         }

@@ -62,8 +62,6 @@ namespace UnityEngine
         [NonSerialized] internal bool activeSelfField = true;
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
