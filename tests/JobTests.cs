@@ -231,6 +231,10 @@ public class JobTests
         Assert.False(Reference.control.Paused);
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(UI.Screen.inGame, UI.Instance.currentScreen);
+        Start(tutorials: false);
+        Engine.SetFocus(false);
+        Do("Action");
+        Assert.False(Reference.control.Paused);
     }
 
     [Theory]

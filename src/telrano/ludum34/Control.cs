@@ -523,8 +523,8 @@ namespace telrano.ludum34
 
 			while (time < 0.4f)
 			{
-				intensity = Mathf.Lerp(4.5f, 2.25f, time * 2.5f);
-				range = Mathf.Lerp(24f, 15f, time * 2.5f);
+				intensity = Mathf.Lerp(4.5f, 2.25f, (time - 0.2f) * 5f);
+				range = Mathf.Lerp(24f, 15f, (time - 0.2f) * 5f);
 
 				for (int i = 0; i < controllers.Count ; i++)
 				{
@@ -553,8 +553,9 @@ namespace telrano.ludum34
 
 		private void Update()
 		{
-			// Input is ignored for the first second after the level loads.
-			if (Time.timeSinceLevelLoad < 1f)
+			// Input is ignored for the first second after the level loads, except the press that
+			// unpauses: that second does not pass while timeScale is 0.
+			if (Time.timeSinceLevelLoad < 1f && !Paused)
 			{
 				return;
 			}

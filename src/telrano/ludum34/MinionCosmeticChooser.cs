@@ -358,6 +358,10 @@ namespace telrano.ludum34
             // Remembered so the leader conversion can find the hat object that is showing without
             // working it out again.
             myHatMesh = minionCosmetic.hatMesh;
+
+            // The outlined copies were made from the earlier look's materials.
+            headBaseMaterial = null;
+            headHatMaterial = null;
         }
 
 
@@ -390,8 +394,8 @@ namespace telrano.ludum34
         /// </summary>
         public void ConvertThisMinionInHead()
         {
-            // The copy is made only the first time, so a minion that is made leader again reuses
-            // it and the copies do not pile up.
+            // The copy is made only the first time after each look, so a minion that is made
+            // leader again reuses it and the copies do not pile up.
             if (headBaseMaterial == null)
             {
                 headBaseMaterial = Material.Instantiate(minionBase.sharedMaterial);
