@@ -165,7 +165,7 @@ public class RuleTests
         Material hatCopy = looks.hatRobin.GetComponent<MeshRenderer>().sharedMaterial;
         Assert.NotSame(looks.hatMat_02, hatCopy);
         Assert.Equal(0.05f, hatCopy.GetFloat("_OutlineWidth"));
-        looks.ConverThisMinionInNormal();
+        looks.ConvertThisMinionInNormal();
         Assert.Same(looks.baseMat_02, looks.minionBase.sharedMaterial);
         Assert.Same(looks.hatMat_02, looks.hatRobin.GetComponent<MeshRenderer>().sharedMaterial);
     }

@@ -401,7 +401,7 @@ namespace telrano.ludum34
                 headBaseMaterial = Material.Instantiate(minionBase.sharedMaterial);
             }
 
-            // Saved before the swap so that ConverThisMinionInNormal can put the shared material
+            // Saved before the swap so that ConvertThisMinionInNormal can put the shared material
             // back.
             normalBaseMaterial = minionBase.sharedMaterial;
 
@@ -463,7 +463,7 @@ namespace telrano.ludum34
         /// Reverses ConvertThisMinionInHead. It must only be called after that method; otherwise
         /// normalBaseMaterial is still null and the body loses its material.
         /// </summary>
-        public void ConverThisMinionInNormal()
+        public void ConvertThisMinionInNormal()
         {
             GameObject hatGO = null;
             switch (myHatMesh)

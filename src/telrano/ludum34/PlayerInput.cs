@@ -210,7 +210,7 @@ namespace telrano.ludum34
                 Reference.control.controllers.Remove(controller);
                 if (Reference.headPlayerMinion == controller)
                 {
-                    controller.GetComponent<MinionCosmeticChooser>().ConverThisMinionInNormal();
+                    controller.GetComponent<MinionCosmeticChooser>().ConvertThisMinionInNormal();
                     if (Reference.control.controllers.Count > 0)
                     {
                         Reference.headPlayerMinion = Reference.control.controllers[0];
