@@ -479,9 +479,9 @@ namespace telrano.ludum34
 		{
 			for (int i = 0; i < controllers.Count ; i++)
 			{
-				Minion control = controllers[i];
-				control.animator.SetBool("ManifaLoop", false);
-				control.animator.SetBool("Oh", true);
+				Minion minion = controllers[i];
+				minion.animator.SetBool("ManifaLoop", false);
+				minion.animator.SetBool("Oh", true);
 
 				Reference.audioNames.PlaySound2D(Reference.audioNames.ohSFX, 0.2f);
 			}

@@ -325,15 +325,15 @@ namespace telrano.ludum34
 							// mod reaches 1 at zero angle error and falls as the error grows, so
 							// the Lerp blends toward the full RecoverPositionExtraSpeed. For
 							// example, with an error of 0.5 degrees mod is 0.5 and half the extra
-							// speed is used; at an error of 1 degree or more it is used in full or
-							// extrapolated.
+							// speed is used; at an error of 1 degree or more Lerp clamps it to the
+							// full extra speed.
 							float mod = 1-Mathf.Abs(actualDif-AngleFromHead);
 							if(actualDif < AngleFromHead)
 							{
 								// Slowing down to open the gap applies only when the minion moves
 								// the same way as the head and is within 4 units of its height.
-								float sign = Mathf.Abs(Reference.headPlayer.transform.position.y - transform.position.y);
-								if(MinionSpeed*Reference.headPlayerMinion.MinionSpeed > 0f && sign<4f)
+								float heightDif = Mathf.Abs(Reference.headPlayer.transform.position.y - transform.position.y);
+								if(MinionSpeed*Reference.headPlayerMinion.MinionSpeed > 0f && heightDif<4f)
 								{
 									speed = Mathf.Lerp(speed-Reference.control.RecoverPositionExtraSpeed, speed, mod);
 								}
@@ -369,17 +369,17 @@ namespace telrano.ludum34
 
 				// Rotates about the world Y axis by speed times the step; a negative Euler Y makes
 				// positive speed move the minion clockwise seen from above.
-				Vector3 oldPoint = RotatePointAroundPivot(pos, Vector3.zero, new Vector3(0, -speed * Time.fixedDeltaTime, 0));
-				Vector3 currPoint = oldPoint;
+				Vector3 newPoint = RotatePointAroundPivot(pos, Vector3.zero, new Vector3(0, -speed * Time.fixedDeltaTime, 0));
+				Vector3 currPoint = newPoint;
 				currPoint.y = 0;
 				float sqrdif = currPoint.sqrMagnitude - SqrRadius;
 				if(Mathf.Abs(sqrdif) > 0.1f)
 				{
-					oldPoint.y = 0f;
-					oldPoint = oldPoint.normalized * Mathf.Sqrt(SqrRadius);
-					oldPoint.y = pos.y;
+					newPoint.y = 0f;
+					newPoint = newPoint.normalized * Mathf.Sqrt(SqrRadius);
+					newPoint.y = pos.y;
 				}
-				moveVector = oldPoint - pos;
+				moveVector = newPoint - pos;
 
 				if(!dashing)
 				{
@@ -392,8 +392,8 @@ namespace telrano.ludum34
 					}
 					else if(jumpStage == JumpStages.Ascending)
 					{
-						float mod = transform.position.y - jumpStartingHeight;
-						float normalizedHeight = (mod)/Reference.control.jumpHeight;
+						float heightGained = transform.position.y - jumpStartingHeight;
+						float normalizedHeight = heightGained/Reference.control.jumpHeight;
 						// Ease-out on the rise: 1 - cos(h·π/2) is 0 at the base and 1 at
 						// jumpHeight, so lift fades from jumpForce to 0.
 						normalizedHeight = 1f - Mathf.Cos(normalizedHeight*Mathf.PI*0.5f);
@@ -401,7 +401,7 @@ namespace telrano.ludum34
 
 						// The rise ends 0.8 units short of jumpHeight, because lift near the top
 						// is already close to zero.
-						if(Reference.control.jumpHeight-mod<0.8f)
+						if(Reference.control.jumpHeight-heightGained<0.8f)
 						{
 							jumpStage = JumpStages.Descending;
 							fallingTime = 0;
