@@ -506,7 +506,7 @@ namespace telrano.ludum34
 			while (time < 0.2f)
 			{
 				intensity = Mathf.Lerp(2.25f, 4.5f, time * 5f);
-				range = Mathf.Lerp(15f, 24f, time * 5f);;
+				range = Mathf.Lerp(15f, 24f, time * 5f);
 
 				for (int i = 0; i < controllers.Count ; i++)
 				{

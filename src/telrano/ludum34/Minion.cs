@@ -266,8 +266,7 @@ namespace telrano.ludum34
 				{
 					transform.position = new Vector3(actionVector.x, nextAction.actionY, actionVector.z);
 
-					MinionAction action = myActions.Peek();
-					if(action.PerformAction(this))
+					if(nextAction.PerformAction(this))
 						myActions.Dequeue();
 				}
 			}
@@ -446,7 +445,7 @@ namespace telrano.ludum34
 				// Tangent to the ring for the current direction; while sliding the facing uses the
 				// reversed direction.
 				Vector3 lookVector = Vector3.Cross(pos, changingDirection ? (-speed > 0 ? Vector3.up : Vector3.down) : (speed > 0 ? Vector3.up : Vector3.down));
-				((Component)controller).transform.rotation = Quaternion.LookRotation(lookVector);
+				controller.transform.rotation = Quaternion.LookRotation(lookVector);
 
 				if(controller.isGrounded && Mathf.Abs(speed) > 0.2f)
 				{

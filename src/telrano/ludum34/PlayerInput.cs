@@ -191,7 +191,7 @@ namespace telrano.ludum34
             // The spacing shrinks as the crowd grows. For example, with CompactUntilMobIsSize 10
             // and 5 members, it sits halfway from SpawnDistance to MinSpawnDistance; at 10 or more
             // members it stays at the minimum.
-            float currentSpawnDistance = Mathf.Lerp(Reference.control.SpawnDistance, Reference.control.MinSpawnDistance, (float)Reference.control.controllers.Count / (float)Reference.control.CompactUntilMobIsSize);
+            float currentSpawnDistance = Mathf.Lerp(Reference.control.SpawnDistance, Reference.control.MinSpawnDistance, (float)Reference.control.controllers.Count / Reference.control.CompactUntilMobIsSize);
             for (int i = 0; i < Reference.control.controllers.Count; i++)
             {
                 Reference.control.controllers[i].AngleFromHead = i * currentSpawnDistance;
@@ -242,8 +242,7 @@ namespace telrano.ludum34
                             int keep = mini.myActions.Count - difference;
                             for (int j = 0; j < keep; j++)
                             {
-                               MinionAction act =  mini.myActions.Dequeue();
-                                tempActionList.Add(act);
+                                tempActionList.Add(mini.myActions.Dequeue());
                             }
 
                             mini.myActions.Clear();
@@ -251,15 +250,14 @@ namespace telrano.ludum34
                             // The kept actions are put back in their order.
                             for (int j = 0; j < tempActionList.Count; j++)
                             {
-                              MinionAction  act = tempActionList[j];
-                                mini.myActions.Enqueue(act);
+                                mini.myActions.Enqueue(tempActionList[j]);
                             }
 
                         }
                     }
                 }
 
-                float currentSpawnDistance = Mathf.Lerp(Reference.control.SpawnDistance, Reference.control.MinSpawnDistance, (float)Reference.control.controllers.Count / (float)Reference.control.CompactUntilMobIsSize);
+                float currentSpawnDistance = Mathf.Lerp(Reference.control.SpawnDistance, Reference.control.MinSpawnDistance, (float)Reference.control.controllers.Count / Reference.control.CompactUntilMobIsSize);
                 for (int i = 0; i < Reference.control.controllers.Count; i++)
                 {
                     Reference.control.controllers[i].AngleFromHead = i * currentSpawnDistance;
